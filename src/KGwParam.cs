@@ -96,8 +96,8 @@ namespace KGwParamBD
 
 
         /// <summary>
-        /// Replaces the channel held in com. Any previous channel is dropped without being closed.
-        /// The arguments are stored first so a later reconnect can reuse them.
+        /// Replaces the channel held in com. Any previous channel is aborted, so a reconnect does not
+        /// leave it open. The arguments are stored first so a later reconnect can reuse them.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
@@ -106,6 +106,8 @@ namespace KGwParamBD
 
             ServiceWrapper<IKGwParamWCF> com2;
             com2 = new ServiceWrapper<IKGwParamWCF>(valueA, valueB);
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = com2.Channel;
         }
 
@@ -120,8 +122,9 @@ namespace KGwParamBD
         #region Midas
 
         /// <summary>
-        /// Forwards a provider update. On a lost connection or timeout it reconnects once and
-        /// repeats the call, and an exception from the repeated call passes through unwrapped.
+        /// Forwards a provider update. On a lost connection or timeout it reconnects once but does not
+        /// repeat the call, because the service may already have applied the delta; the failure is
+        /// raised instead.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, 
             ref object OwnerData)
@@ -144,33 +147,17 @@ namespace KGwParamBD
             {
                 throw new COMException(e.Message);
             }
-            catch (CommunicationException)
+            catch (CommunicationException e)
             {
                 InicializaServer();
 
-                object resul = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (resul == null)
-                {
-                    return DBNull.Value;
-                }
-                else
-                {
-                    return resul;
-                }
+                throw new COMException(e.GetType().FullName + Message);
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
                 InicializaServer();
 
-                object resul = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (resul == null)
-                {
-                    return DBNull.Value;
-                }
-                else
-                {
-                    return resul;
-                }
+                throw new COMException(e.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -603,8 +590,8 @@ namespace KGwParamBD
         }
 
         /// <summary>
-        /// A lost connection or timeout triggers one reconnect and one repeat of the statement. If
-        /// the first attempt reached the server before failing, the statement can run twice.
+        /// A lost connection or timeout triggers one reconnect, but the statement is not repeated,
+        /// because the first attempt may already have run on the server; the failure is raised.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -623,31 +610,17 @@ namespace KGwParamBD
                 throw new COMException(e.Message);
             }
             
-            catch (CommunicationException)
+            catch (CommunicationException e)
             {
                 InicializaServer();
 
-                // The input is cast again because the variables declared in the try are out of
-                // scope here.
-                object[] pData = (object[])pDataIN;
-
-                object[] pData1;
-                int res = com.EjecutarSQL(pData, out pData1, out pStError);
-                pDataOUT = pData1;
-
-                return res;
+                throw new COMException(e.GetType().FullName + "  " + Message);
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
                 InicializaServer();
-                
-                object[] pData = (object[])pDataIN;
 
-                object[] pData1;
-                int res = com.EjecutarSQL(pData, out pData1, out pStError);
-                pDataOUT = pData1;
-
-                return res;
+                throw new COMException(e.GetType().FullName + "  " + Message);
             }
             catch (Exception e)
             {

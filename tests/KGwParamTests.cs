@@ -194,17 +194,28 @@ namespace KGwParamBD.Tests
         }
 
         [Fact]
-        public void LostConnection_EjecutarSQLLogsInAgainAndRepeats()
+        public void LostConnection_EjecutarSQLAndAS_ApplyUpdatesLogInAgainButDoNotRepeat()
         {
             Login("ana");
             LoseConnection();
 
-            int result = 1;
-            string printed = Printed(() => result = kgw.EjecutarSQL(new object[] { "SELECT 2" }, out dataOut, out error));
+            COMException e = null;
+            string printed = Printed(() => e = Assert.Throws<COMException>(() =>
+                kgw.EjecutarSQL(new object[] { "UPDATE 2" }, out dataOut, out error)));
 
+            Assert.Equal(typeof(TimeoutException).FullName + "  " + Inactividad, e.Message);
             Assert.Contains("ProgramLogin [\"ana\",\"clave\"]", printed);
-            Assert.Contains("EjecutarSQL [\"SELECT 2\"]", printed);
-            Assert.Equal(0, result);
+            Assert.DoesNotContain("EjecutarSQL", printed);
+            Assert.Equal(0, kgw.EjecutarSQL(new object[] { "UPDATE 2" }, out dataOut, out error));
+
+            LoseConnection();
+            int count;
+            object ownerData = null;
+            printed = Printed(() => Assert.Throws<COMException>(() =>
+                kgw.AS_ApplyUpdates("Nomina", new byte[] { 9 }, 0, out count, ref ownerData)));
+
+            Assert.Contains("ProgramLogin", printed);
+            Assert.DoesNotContain("AS_ApplyUpdates", printed);
         }
 
         [Fact]
