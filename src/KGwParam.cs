@@ -88,8 +88,8 @@ namespace KGwParamBD
         {
             Set_Appserver(g_valueA, g_valueB);
 
-            int a = this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror);
-            if (a == 1)
+            int res = ProgramLogin(g_data_in, out g_data_out, out g_Txterror);
+            if (res == 1)
                 throw new COMException(g_Txterror);
 
         }
@@ -104,11 +104,10 @@ namespace KGwParamBD
             g_valueA = valueA;
             g_valueB = valueB;
 
-            ServiceWrapper<IKGwParamWCF> com2;
-            com2 = new ServiceWrapper<IKGwParamWCF>(valueA, valueB);
+            ServiceWrapper<IKGwParamWCF> wrapper = new ServiceWrapper<IKGwParamWCF>(valueA, valueB);
             if (com != null)
                 ((IClientChannel)com).Abort();
-            com = com2.Channel;
+            com = wrapper.Channel;
         }
 
 
@@ -117,7 +116,7 @@ namespace KGwParamBD
         }
         
 
-        #region Metodos de la rograma
+        #region Metodos del programa
 
         #region Midas
 
