@@ -464,8 +464,7 @@ namespace KGwParamBD
         {
             try
             {
-                DateTime res = com.BuscarFechaServidor();
-                return res;
+                return com.BuscarFechaServidor();
             }
             catch (FaultException e)
             {
@@ -542,8 +541,7 @@ namespace KGwParamBD
             try
             {
                 object[] pData = (object[])pDataIN;
-                int res = com.GenerarRMT(pData);
-                return res;
+                return com.GenerarRMT(pData);
             }
             catch (FaultException e)
             {
